@@ -57,8 +57,9 @@ namespace WiimoteHandler
 						// Only button reports are requested, so WiimoteChanged sees button and
 						// battery data rather than continuous motion data.
 						wm.SetReportType(InputReport.Buttons, false);
-						// Each successful call adds another handler, so calling Connect twice on a
-						// live controller makes every change reach the callback twice.
+						// A handler from an earlier call is removed first, so a second Connect, or a
+						// reconnect after a dropped link, leaves the controller one handler.
+						wm.WiimoteChanged -= new EventHandler<WiimoteChangedEventArgs>(WiimoteChanged);
 						wm.WiimoteChanged += new EventHandler<WiimoteChangedEventArgs>(WiimoteChanged);
 						// The status request prompts a report that fills in the battery level
 						// before any button is pressed.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using WiimoteLib;
 using Xunit;
@@ -36,6 +37,12 @@ namespace WiimoteHandler.Tests
 			Assert.True(cs.IsConnected());
 			Assert.Equal(1, other.LEDs);
 			Assert.Equal(InputReport.Buttons, other.ReportType);
+
+			// Connecting again on the live controller leaves it one handler.
+			Assert.True(cs.Connect());
+			Delegate handlers = (Delegate)typeof(Wiimote)
+				.GetField("WiimoteChanged", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(other);
+			Assert.Single(handlers.GetInvocationList());
 		}
 
 		[Fact]
